@@ -83,7 +83,7 @@ namespace SOLNOTEC.Devices
         public override void setClose()
         {
             onConsole?.Invoke($"{nameof(DataprobeOutlet)}.{nameof(setClose)} outlet{Number}");
-            Unit.PostOutletPower(this, true);
+            Unit.switchOutlet(this, true);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace SOLNOTEC.Devices
         public override void setOpen()
         {
             onConsole?.Invoke($"{nameof(DataprobeOutlet)}.{nameof(setOpen)} outlet{Number}");
-            Unit.PostOutletPower(this, false);
+            Unit.switchOutlet(this, false);
         }
 
         /// <summary>

@@ -39,6 +39,9 @@ namespace SOLNOTEC.Devices
     /// <summary>Raised when the unit's states change.</summary>
     internal Action<DataprobeUnit> onStatesChanged;
 
+    /// <summary>Raised when the unit is removed because it is unreachable.</summary>
+    internal Action<DataprobeUnit> onForcedRemove;
+
     /// <summary>The rejected login has been reported.</summary>
     private bool rejectionReported = false;
 
@@ -399,7 +402,7 @@ namespace SOLNOTEC.Devices
           if (!DataprobeFound.isOutletKind(Kind))
           {
             // A controller: no outlets on this unit.
-            Owner.dropController(this);
+            Owner.LinkError(this);
             return false;
           }
 
@@ -441,7 +444,7 @@ namespace SOLNOTEC.Devices
             continue;
           }
 
-          if (Outlets[position].update(name, states[position]))
+          if (Outlets[position].setIsOn(name, states[position]))
             changed = true;
         }
 
@@ -566,7 +569,7 @@ namespace SOLNOTEC.Devices
       {
         // The outlet and listeners see the new state before the request; a failed request is
         // followed by a forced read, which puts the real state back.
-        outlet.update(on);                  // optimistic
+        outlet.setIsOn(on);                 // optimistic
         onStatesChanged?.Invoke(this);
 
         bool ok;
@@ -805,7 +808,7 @@ namespace SOLNOTEC.Devices
 
         // Switch refusals are reported to the owner every time, separately from the once-per-spell
         // login rejection report.
-        Owner.reportRejection(string.Format(Messages.hmRejected, Name, number, feedback?.validateResult ?? string.Format(Messages.gaReceiver, http.Response?.StatusCode)));
+        Owner.LinkError(string.Format(Messages.hmRejected, Name, number, feedback?.validateResult ?? string.Format(Messages.gaReceiver, http.Response?.StatusCode)));
         return false;
       }
     }

@@ -89,7 +89,7 @@ namespace SOLNOTEC.Devices
 
             if (unit != null)
             {
-                if (unit.hasLogin) unit.DoLogin(true);
+                if (unit.hasLogin) unit.readUnit(true);
                 return;
             }
 
@@ -105,6 +105,7 @@ namespace SOLNOTEC.Devices
             {
                 onConsole = this.onConsole,
                 onException = this.onException,
+                onStatesChanged = p => onUpdate?.Invoke(p),
             };
             // Set after construction so the unit can report its own removal back through
             // unitRemove.
@@ -130,6 +131,7 @@ namespace SOLNOTEC.Devices
             }
             onError?.Invoke($"{model} at {address} is not supported");
         }
+        internal void reportRejection(DataprobeUnit unit) => LinkError($"{unit.Name} at {unit.Address} refused the login");
         internal void LinkError(string text)
         {
             onConsole?.Invoke($"{nameof(SOLNOTECDataprobe)}.{nameof(LinkError)} {text}");

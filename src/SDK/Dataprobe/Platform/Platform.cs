@@ -227,6 +227,26 @@ namespace SOLNOTEC.SDK.Dataprobe.Platform
             ThreadPool.QueueUserWorkItem(Change => loginPaired(device, address, key)); // change login in new thread to not block
         }
 
+        // a non-empty HostAddress is where the unit now stands; Key is its login as user:password
+        private void loginPaired(DataprobeUnit device, string address, string key)
+        {
+            onConsole?.Invoke("loginPaired:" + device.ID + ":" + address);
+
+            try
+            {
+                if (!string.IsNullOrWhiteSpace(address))
+                {
+                    device.Address = address.Trim();
+                }
+                string[] login = (key ?? string.Empty).Split(new[] { ':' }, 2);
+                device.setLogin(login[0], login.Length > 1 ? login[1] : string.Empty);
+            }
+            catch (Exception e)
+            {
+                onException("loginPaired", e);
+            }
+        }
+
         // update existing device
         private void updateDevice(SOLNOTECBaseDevice _device)
         {
