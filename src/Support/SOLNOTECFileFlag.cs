@@ -50,10 +50,11 @@ namespace SOLNOTEC.Support
       }
     }
 
-    /// <summary>Starts watching: looks at once, then every second.</summary>
+    /// <summary>Starts watching: looks at once, before returning, then every second.</summary>
     public void Start()
     {
-      timer = new Timer(check, null, 0, checkMilliseconds);
+      check(null);
+      timer = new Timer(check, null, checkMilliseconds, checkMilliseconds);
     }
 
     /// <summary>Stops watching.</summary>
