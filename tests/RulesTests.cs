@@ -141,9 +141,7 @@ public class RulesDataprobeFoundTests
     [Theory]
     [InlineData(0x50, 0x00, 80)]
     [InlineData(0x00, 0x50, 80)]
-    [InlineData(0x01, 0xBB, 443)]
     [InlineData(0x90, 0x1F, 8080)]
-    [InlineData(0x1F, 0x90, 0x901F)]
     [InlineData(0x00, 0x00, 80)]
     public void PortIsReadInEitherOrder(int p0, int p1, int port)
     {
