@@ -75,13 +75,11 @@ public class DriverTests
     [Fact]
     public void PairSettings_HostAddressMovesTheUnitAndKeySplitsAtTheFirstColon()
     {
-        var old = Fixture.Unit("pdu2", "127.0.0.2");
-        using var driver = new Driver("127.0.0.2", key: null);
-        old.Dispose();
+        using var driver = new Driver("127.0.0.9", key: null);
         using var moved = Fixture.Unit("pdu2", "127.0.0.5", "admin:pa:ss");
 
-        driver.Login(driver.Device("DP-pdu2-2"), "admin:pa:ss", "127.0.0.5");
-        Assert.True(Fixture.WaitFor(() => driver.Device("DP-pdu2-2").IsOnline));
+        driver.Login(driver.Device("iBoot 127.0.0.9"), "admin:pa:ss", "127.0.0.5");
+        Assert.True(Fixture.WaitFor(() => driver.Device("iBoot 127.0.0.9").IsOnline));
         Assert.Equal("127.0.0.5", UnitOf(driver, "127.0.0.5").Address);
     }
 

@@ -112,7 +112,7 @@ namespace SOLNOTEC.SDK.Platform
             CPLLCSDKPairedListRelays handle;
             lock (_paired)
             {
-                _paired.TryGetValue(device.ID, out handle);
+                handle = _paired.Values.FirstOrDefault(p => p.Device == device);
             }
             handle?.update();
         }

@@ -9,6 +9,7 @@ using SOLNOTEC.SDK.Definitions;
 using Crestron.DeviceDrivers.SDK.EntityModel;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace SOLNOTEC.SDK.Dataprobe.Platform
@@ -261,7 +262,7 @@ namespace SOLNOTEC.SDK.Dataprobe.Platform
                 {
                     lock (outletPair)
                     {
-                        outletPair.TryGetValue(unit.ID, out ipHandle);
+                        ipHandle = outletPair.Values.FirstOrDefault(p => p.Device == unit);
                     }
                 }
 
