@@ -21,7 +21,7 @@ namespace SOLNOTEC.SDK.Platform
         private readonly DriverControllerCreationArgs _args;
         private readonly SOLNOTECDebugSwitch _debug;
         private readonly Dictionary<string, CPLLCSDKPairedListRelays> _paired = new Dictionary<string, CPLLCSDKPairedListRelays>();
-        private readonly Dictionary<string, DateTime> _pollDue = new Dictionary<string, DateTime>();
+        private readonly Dictionary<SOLNOTECBaseDevice, DateTime> _pollDue = new Dictionary<SOLNOTECBaseDevice, DateTime>();
         private readonly Timer _polling;
 
         protected CPLLCSDKPlatform(DriverControllerCreationArgs args, DriverImplementationResources resources, SOLNOTECBaseDevice definition, string name, string description)
@@ -174,13 +174,13 @@ namespace SOLNOTEC.SDK.Platform
                 foreach (SOLNOTECBaseDevice device in _paired.Values.Select(p => p.Device).Where(p => p.hasPolling))
                 {
                     int seconds = Math.Max(1, device.pollingMax > 0 ? Math.Min(device.pollingSeconds, device.pollingMax) : device.pollingSeconds);
-                    if (!_pollDue.TryGetValue(device.ID, out DateTime at))
+                    if (!_pollDue.TryGetValue(device, out DateTime at))
                     {
-                        _pollDue[device.ID] = DateTime.UtcNow.AddSeconds(seconds);
+                        _pollDue[device] = DateTime.UtcNow.AddSeconds(seconds);
                     }
                     else if (at <= DateTime.UtcNow)
                     {
-                        _pollDue[device.ID] = DateTime.UtcNow.AddSeconds(seconds);
+                        _pollDue[device] = DateTime.UtcNow.AddSeconds(seconds);
                         due.Add(device);
                     }
                 }
