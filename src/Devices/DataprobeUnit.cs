@@ -415,37 +415,37 @@ namespace SOLNOTEC.Devices
             markStale();
             return false;
           }
-        }
 
-        // The outlet updates below run outside the lock, so a concurrent switch can interleave
-        // with them; only the HTTP exchange is serialised.
-        setLinked(true);
-        rejectionReported = false;
-        // Going from unavailable to available counts as a change even if every outlet state is the
-        // same.
-        changed = !isAvailable;
-        isAvailable = true;
-        updateIdentity();
+          // The outlet updates below stay inside the lock, so a concurrent read or switch never
+          // changes or walks the outlet list while it is updated; only listeners are told outside it.
+          setLinked(true);
+          rejectionReported = false;
+          // Going from unavailable to available counts as a change even if every outlet state is the
+          // same.
+          changed = !isAvailable;
+          isAvailable = true;
+          updateIdentity();
 
-        // Outlets are only ever added, never removed; if the unit reports fewer states, the extra
-        // outlets keep their last values.
-        for (int position = 0; position < states.Count; position++)
-        {
-          // Names may be shorter than states or blank; either way a default label is used,
-          // numbered from 1.
-          string name = (position < names.Count && !string.IsNullOrEmpty(names[position]) ? names[position] : defaultName(position + 1));
-
-          if (position >= Outlets.Count)
+          // Outlets are only ever added, never removed; if the unit reports fewer states, the extra
+          // outlets keep their last values.
+          for (int position = 0; position < states.Count; position++)
           {
-            DataprobeOutlet fresh = new DataprobeOutlet(this, position + 1, name, states[position]);
-            fresh.onConsole = onConsole;
-            Outlets.Add(fresh);
-            changed = true;
-            continue;
-          }
+            // Names may be shorter than states or blank; either way a default label is used,
+            // numbered from 1.
+            string name = (position < names.Count && !string.IsNullOrEmpty(names[position]) ? names[position] : defaultName(position + 1));
 
-          if (Outlets[position].setIsOn(name, states[position]))
-            changed = true;
+            if (position >= Outlets.Count)
+            {
+              DataprobeOutlet fresh = new DataprobeOutlet(this, position + 1, name, states[position]);
+              fresh.onConsole = onConsole;
+              Outlets.Add(fresh);
+              changed = true;
+              continue;
+            }
+
+            if (Outlets[position].setIsOn(name, states[position]))
+              changed = true;
+          }
         }
 
         if (changed)

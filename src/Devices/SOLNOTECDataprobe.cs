@@ -117,6 +117,7 @@ namespace SOLNOTEC.Devices
         internal void unitRemove(DataprobeUnit p)
         {
             onConsole?.Invoke($"{nameof(SOLNOTECDataprobe)}.{nameof(unitRemove)} {p.Address}");
+            lock (_onLock) Units.Remove(p);
             onError?.Invoke($"{p.Name} at {p.Address} was removed because it is unreachable");
         }
         internal void LinkError(DataprobeUnit unit) => LinkError(unit.Model, unit.Address);
@@ -257,7 +258,7 @@ namespace SOLNOTEC.Devices
 
                             // Adapters on the same subnet give the same broadcast address, which
                             // is sent only once.
-                            if (!remotes.Any(p => p.Address == end.Address)) remotes.Add(end);
+                            if (!remotes.Any(p => p.Address.Equals(end.Address))) remotes.Add(end);
                         }
                     }
                 }
