@@ -47,9 +47,9 @@ namespace SOLNOTEC.SDK.Platform
         /// <summary>
         /// Adds the help link to the last step.
         /// </summary>
-        public void addLM(string url)
+        public void addHelpLink(string url)
         {
-            onConsole?.Invoke("CPLLCIO.addLM " + url);
+            onConsole?.Invoke("CPLLCIO.addHelpLink " + url);
             ConfigurationStep step = Args.Definition.Steps.LastOrDefault();
             if (step != null)
             {

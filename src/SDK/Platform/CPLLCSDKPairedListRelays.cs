@@ -7,7 +7,7 @@ using System.Collections.Generic;
 namespace SOLNOTEC.SDK.Platform
 {
     /// <summary>
-    /// One paired device with a fixed number of relay slots: its pair settings (nd), the relays bound
+    /// One paired device with a fixed number of relay slots: its pair settings, the relays bound
     /// to its slots and their names, as handed to the control system.
     /// </summary>
     public class CPLLCSDKPairedListRelays
@@ -34,11 +34,11 @@ namespace SOLNOTEC.SDK.Platform
             }
             onConsole?.Invoke("CPLLCSDKPairedListRelays " + device.ID + " " + count);
 
-            nd = new CPLLCIO(new Dictionary<string, CPLLCIOValue>(), new Dictionary<string, string>()) { onConsole = onConsole };
+            Settings = new CPLLCIO(new Dictionary<string, CPLLCIOValue>(), new Dictionary<string, string>()) { onConsole = onConsole };
             if (hasSettings)
             {
                 setup?.Invoke(this);
-                nd.ConfigurationController = new DelegateDataDrivenConfigurationController(nd.Args, apply);
+                Settings.ConfigurationController = new DelegateDataDrivenConfigurationController(Settings.Args, apply);
             }
         }
 
@@ -46,12 +46,12 @@ namespace SOLNOTEC.SDK.Platform
         public SOLNOTECBaseDevice Device { get; }
         public string ItemName { get; }
         /// <summary>The pair settings.</summary>
-        public CPLLCIO nd { get; }
+        public CPLLCIO Settings { get; }
 
         private ConfigurationItemErrors apply(DataDrivenConfigurationController.ApplyConfigurationAction action, string stepId, IDictionary<string, DriverEntityValue?> values)
         {
             onConsole?.Invoke("CPLLCSDKPairedListRelays.apply " + Device.ID + " " + action);
-            ConfigurationItemErrors errors = nd.apply(stepId, values);
+            ConfigurationItemErrors errors = Settings.apply(stepId, values);
             if (errors.Count == 0)
             {
                 onApplied?.Invoke(this);
@@ -120,7 +120,7 @@ namespace SOLNOTEC.SDK.Platform
         internal PairedDevice pair(DeviceUxCategory category)
         {
             onConsole?.Invoke("CPLLCSDKPairedListRelays.pair " + Device.ID);
-            _paired = new PairedDevice(Device.ID, Device.Name, category, nd.ConfigurationController, _relays.Length, switchRelay);
+            _paired = new PairedDevice(Device.ID, Device.Name, category, Settings.ConfigurationController, _relays.Length, switchRelay);
             refreshNames();
             update();
             return _paired;

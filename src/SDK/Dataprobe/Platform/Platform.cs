@@ -88,7 +88,7 @@ namespace SOLNOTEC.SDK.Dataprobe.Platform
 
             // add the driver commands to apply the configuration items
             io.addStep("Host");
-            io.addLM(_def.URL); // add help link
+            io.addHelpLink(_def.URL);
             io.addString("Hosts", "list of IP addresses", "IP", string.Empty, false, false);
 
             CPLLCIO.fillIn(io.Args.Definition.Items);
@@ -212,8 +212,8 @@ namespace SOLNOTEC.SDK.Dataprobe.Platform
         {
             onConsole?.Invoke("setupPairApply");
 
-            ipHandle.nd.addString("HostAddress", "host address where the device is located", "IP", string.Empty, false, false);
-            ipHandle.nd.addString("Key", "host key", "Key", string.Empty, false, false);
+            ipHandle.Settings.addString("HostAddress", "host address where the device is located", "IP", string.Empty, false, false);
+            ipHandle.Settings.addString("Key", "host key", "Key", string.Empty, false, false);
         }
 
 
@@ -221,11 +221,11 @@ namespace SOLNOTEC.SDK.Dataprobe.Platform
         {
             onConsole?.Invoke("customUpdateDevice change IP:" + device.Address);
 
-            var address = ipHandle.nd.getString("HostAddress");
-            var key = ipHandle.nd.getString("Key");
+            var address = ipHandle.Settings.getString("HostAddress");
+            var key = ipHandle.Settings.getString("Key");
 
             // Login runs on the pool so applying pair settings does not wait on network traffic.
-            ThreadPool.QueueUserWorkItem(Change => loginPaired(device, address, key)); // change login in new thread to not block
+            ThreadPool.QueueUserWorkItem(state => loginPaired(device, address, key)); // change login in new thread to not block
         }
 
         // a non-empty HostAddress is where the unit now stands; Key is its login as user:password
