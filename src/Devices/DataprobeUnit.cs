@@ -81,7 +81,7 @@ namespace SOLNOTEC.Devices
       // drop a controller or report a rejection.
       setOwner(owner);
       Address = address;
-      Manufacturer = Messages.eoManufacturer;
+      Manufacturer = Messages.manufacturer;
       // Polling starts at 60 seconds and is capped at 600; each poll goes through Refresh, so it
       // is still subject to the 20-second minimum interval.
       hasPolling = true;
@@ -288,7 +288,7 @@ namespace SOLNOTEC.Devices
     /// </summary>
     private void updateIdentity()
     {
-      onConsole?.Invoke(Messages.ecStart + Address + " " + MAC);
+      onConsole?.Invoke(Messages.traceUpdateIdentity + Address + " " + MAC);
       ID = (MAC != string.Empty ? "DataprobePower-" + MAC.Replace(":", string.Empty) : "DataprobePower-" + System.Text.RegularExpressions.Regex.Replace(Address, @"[^0-9]", "-"));
       Model = DataprobeFound.modelName(Kind);
       // The discovered or reported name wins; otherwise the model plus address, so the name is
@@ -302,7 +302,7 @@ namespace SOLNOTEC.Devices
     /// <returns>The description.</returns>
     public override string ToString()
     {
-      return string.Format(Messages.evUnit, Name, Model, Address, OutletCount, isAvailable ? string.Empty : Messages.ifStale);
+      return string.Format(Messages.unitDescription, Name, Model, Address, OutletCount, isAvailable ? string.Empty : Messages.staleMarker);
     }
 
     /// <summary>
@@ -313,7 +313,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true if the unit was read.</returns>
     public bool setLogin(string username, string password)
     {
-      onConsole?.Invoke(Messages.efLogin + Address + " " + username);
+      onConsole?.Invoke(Messages.traceSetLogin + Address + " " + username);
       // Trimming and null-coalescing happen before the comparison below, so " admin" and "admin"
       // count as the same login.
       username = username?.Trim() ?? string.Empty;
@@ -341,7 +341,7 @@ namespace SOLNOTEC.Devices
     /// </summary>
     public void Refresh()
     {
-      onConsole?.Invoke(Messages.eeRefresh + Address);
+      onConsole?.Invoke(Messages.traceRefresh + Address);
       readUnit(false);
     }
 
@@ -350,7 +350,7 @@ namespace SOLNOTEC.Devices
     /// </summary>
     public override void pollingUpdate()
     {
-      onConsole?.Invoke(Messages.eePolling + Address);
+      onConsole?.Invoke(Messages.tracePollingUpdate + Address);
       Refresh();
     }
 
@@ -361,7 +361,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true if the unit was read.</returns>
     internal bool readUnit(bool force)
     {
-      onConsole?.Invoke(string.Format(Messages.fcRefresh, Address, force));
+      onConsole?.Invoke(string.Format(Messages.traceReadUnit, Address, force));
 
       try
       {
@@ -455,7 +455,7 @@ namespace SOLNOTEC.Devices
       }
       catch (Exception ex)
       {
-        onException?.Invoke(Messages.eeException, ex);
+        onException?.Invoke(Messages.readUnitFailed, ex);
       }
 
       return false;
@@ -467,7 +467,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true when the family was identified.</returns>
     private bool identify()
     {
-      onConsole?.Invoke(Messages.fhIdentity + Address);
+      onConsole?.Invoke(Messages.traceIdentify + Address);
 
       List<string> names;
       List<bool> states;
@@ -485,7 +485,7 @@ namespace SOLNOTEC.Devices
 
       setKind(DataprobeKind.iBootPDU);
 
-      using (SOLNOTECHttp http = openHttp(Messages.fiPost, Messages.fiLogin))
+      using (SOLNOTECHttp http = openHttp(Messages.servicesPath, Messages.loginAction))
       {
         if (login(http) != null)
           return true;
@@ -493,13 +493,13 @@ namespace SOLNOTEC.Devices
 
       // A rejected PDU login still proves the unit is a PDU, so the kind is kept and identify
       // returns true; the read that follows then fails on the login and reports the rejection.
-      if (lastFailure != Messages.fjRejected)
+      if (lastFailure != Messages.loginRefused)
       {
         setKind(DataprobeKind.Unknown);
         lastFailure = hypothesis;
       }
 
-      return (lastFailure == Messages.fjRejected);
+      return (lastFailure == Messages.loginRefused);
     }
 
     /// <summary>
@@ -510,12 +510,12 @@ namespace SOLNOTEC.Devices
     private string defaultName(int number)
     {
       if (DataprobeFound.isThreeChannel(Kind))
-        return (number == 1 ? Messages.fmInput : string.Format(Messages.fnGroup, number - 1));
+        return (number == 1 ? Messages.defaultInputName : string.Format(Messages.defaultGroupName, number - 1));
 
       if (Kind == DataprobeKind.iBootPDU)
-        return string.Format(Messages.foOutlet, number);
+        return string.Format(Messages.defaultOutletName, number);
 
-      return Messages.fpUnit;
+      return Messages.defaultUnitName;
     }
 
     /// <summary>
@@ -523,11 +523,11 @@ namespace SOLNOTEC.Devices
     /// </summary>
     private void reportRejection()
     {
-      onConsole?.Invoke(Messages.fqContact + Address + " " + lastFailure);
+      onConsole?.Invoke(Messages.traceReportRejection + Address + " " + lastFailure);
 
       // Only login rejections are reported, and only once until a successful read or new
       // credentials reset the flag.
-      if (lastFailure != Messages.fjRejected || rejectionReported)
+      if (lastFailure != Messages.loginRefused || rejectionReported)
         return;
 
       rejectionReported = true;
@@ -539,7 +539,7 @@ namespace SOLNOTEC.Devices
     /// </summary>
     private void markStale()
     {
-      onConsole?.Invoke(Messages.frStale + Address + " " + lastFailure);
+      onConsole?.Invoke(Messages.traceMarkStale + Address + " " + lastFailure);
 
       reportRejection();
 
@@ -563,7 +563,7 @@ namespace SOLNOTEC.Devices
     /// <param name="on">The required state: true for on.</param>
     internal void switchOutlet(DataprobeOutlet outlet, bool on)
     {
-      onConsole?.Invoke(string.Format(Messages.fsSwitch, Address, outlet.Number, on));
+      onConsole?.Invoke(string.Format(Messages.traceSwitchOutlet, Address, outlet.Number, on));
 
       try
       {
@@ -591,7 +591,7 @@ namespace SOLNOTEC.Devices
       }
       catch (Exception ex)
       {
-        onException?.Invoke(Messages.ftException, ex);
+        onException?.Invoke(Messages.switchOutletFailed, ex);
       }
     }
 
@@ -621,7 +621,7 @@ namespace SOLNOTEC.Devices
     /// <returns>The credential, or null.</returns>
     private string login(SOLNOTECHttp http)
     {
-      onConsole?.Invoke(string.Format(Messages.fuLogin, Address, ApiVersion));
+      onConsole?.Invoke(string.Format(Messages.traceLogin, Address, ApiVersion));
 
       LoginRequest body = new LoginRequest()
       {
@@ -633,7 +633,7 @@ namespace SOLNOTEC.Devices
       // v1.
       foreach (int version in (ApiVersion == 1 ? new int[] { 1 } : new int[] { 2, 1 }))
       {
-        LoginResponse result = http.postJSON<LoginResponse>(version == 2 ? Messages.fv : Messages.fw, body, 1);
+        LoginResponse result = http.postJSON<LoginResponse>(version == 2 ? Messages.v2LoginPath : Messages.v1LoginPath, body, 1);
         // No response at all is treated as BadGateway, so it ends the loop like a gateway error.
         System.Net.HttpStatusCode status = http.Response?.StatusCode ?? System.Net.HttpStatusCode.BadGateway;
 
@@ -647,7 +647,7 @@ namespace SOLNOTEC.Devices
 
           // An OK reply without a valid session means the credentials were refused; the other
           // generation is not tried.
-          lastFailure = Messages.fjRejected;
+          lastFailure = Messages.loginRefused;
           return null;
         }
 
@@ -655,12 +655,12 @@ namespace SOLNOTEC.Devices
         // other generation; any other status falls through to the next one.
         if (status == System.Net.HttpStatusCode.BadGateway || status == System.Net.HttpStatusCode.RequestTimeout)
         {
-          lastFailure = Messages.fxNoHttp;
+          lastFailure = Messages.noHttpAnswer;
           return null;
         }
       }
 
-      lastFailure = Messages.fxNoHttp;
+      lastFailure = Messages.noHttpAnswer;
       return null;
     }
 
@@ -672,12 +672,12 @@ namespace SOLNOTEC.Devices
     /// <returns>true if the unit was read.</returns>
     private bool readPdu(out List<string> names, out List<bool> states)
     {
-      onConsole?.Invoke(Messages.fyStatus + Address);
+      onConsole?.Invoke(Messages.traceReadPdu + Address);
 
       names = new List<string>();
       states = new List<bool>();
 
-      using (SOLNOTECHttp http = openHttp(Messages.fiPost, Messages.fiLogin))
+      using (SOLNOTECHttp http = openHttp(Messages.servicesPath, Messages.loginAction))
       {
         string credential = login(http);
 
@@ -690,7 +690,7 @@ namespace SOLNOTEC.Devices
         {
           http.AddBearerAuthentication(credential);
 
-          SystemInfoResponse systemInfo = http.getJSON<SystemInfoResponse>(Messages.fzSystemInfo, 1);
+          SystemInfoResponse systemInfo = http.getJSON<SystemInfoResponse>(Messages.v2SystemPath, 1);
 
           if (systemInfo?.sys_name != null)
           {
@@ -705,13 +705,13 @@ namespace SOLNOTEC.Devices
           // case with colons. The ID is rebuilt from it after the read.
           if (MAC == string.Empty)
           {
-            string macaddr = http.getJSON<NetworkSettingsResponse>(Messages.gaNetworkSettings, 1)?.eth?.mac;
+            string macaddr = http.getJSON<NetworkSettingsResponse>(Messages.v2NetworkPath, 1)?.eth?.mac;
 
             if (!string.IsNullOrEmpty(macaddr))
               MAC = macaddr.Trim().ToLower().Replace('-', ':');
           }
 
-          List<OutletConfig> cfg = http.getJSON<OutletConfigResponse>(Messages.ggOutlet, 1)?.sys_conf?.outletConfig;
+          List<OutletConfig> cfg = http.getJSON<OutletConfigResponse>(Messages.v2OutletsPath, 1)?.sys_conf?.outletConfig;
 
           if (cfg == null)
             return false;
@@ -734,10 +734,10 @@ namespace SOLNOTEC.Devices
             jsessionid = credential,
             deletedList = new List<string>(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(1, count), (i) => i.ToString())),
             lockedList = new List<string>(),
-            valueList = new List<string>() { Messages.fgGetValue }
+            valueList = new List<string>() { Messages.outputStateValue }
           };
 
-          StatusResponse feedback = http.postJSON<StatusResponse>(Messages.fdStatus, request, 1);
+          StatusResponse feedback = http.postJSON<StatusResponse>(Messages.v1StatusPath, request, 1);
 
           if (feedback != null && isAffirmative(feedback.jsessionidIsValid) && feedback.outputState != null)
           {
@@ -747,11 +747,11 @@ namespace SOLNOTEC.Devices
 
               // Outlets are read in order and reading stops at the first missing position, so a
               // gap cuts off any later outlets.
-              if (!feedback.outputState.TryGetValue(string.Format(Messages.gaReceiver, position), out state))
+              if (!feedback.outputState.TryGetValue(string.Format(Messages.outletKey, position), out state))
                 break;
 
               string name = null;
-              feedback.secondParam?.label?.TryGetValue(string.Format(Messages.gaReceiver, position), out name);
+              feedback.secondParam?.label?.TryGetValue(string.Format(Messages.outletKey, position), out name);
               names.Add(name?.Trim() ?? string.Empty);
               states.Add(isOn(state));
             }
@@ -772,9 +772,9 @@ namespace SOLNOTEC.Devices
     /// <returns>true if the unit accepted the switch.</returns>
     private bool switchPdu(int number, bool on)
     {
-      onConsole?.Invoke(string.Format(Messages.hiSwitch, Address, number, on));
+      onConsole?.Invoke(string.Format(Messages.traceSwitchPdu, Address, number, on));
 
-      using (SOLNOTECHttp http = openHttp(Messages.fiPost, Messages.fiLogin))
+      using (SOLNOTECHttp http = openHttp(Messages.servicesPath, Messages.loginAction))
       {
         string credential = login(http);
 
@@ -783,9 +783,9 @@ namespace SOLNOTEC.Devices
 
         SwitchRequest request = new SwitchRequest()
         {
-          action = Messages.hjAction,
-          state = (on ? Messages.hkOn : Messages.hlOff),
-          outlet = new List<string>() { string.Format(Messages.gaReceiver, number) }
+          action = Messages.setStateAction,
+          state = (on ? Messages.onState : Messages.offState),
+          outlet = new List<string>() { string.Format(Messages.outletKey, number) }
         };
 
         SwitchResponse feedback;
@@ -794,13 +794,13 @@ namespace SOLNOTEC.Devices
         {
           http.AddBearerAuthentication(credential);
 
-          feedback = http.postJSON<SwitchResponse>(Messages.hfSetValue, request, 1);
+          feedback = http.postJSON<SwitchResponse>(Messages.v2SwitchPath, request, 1);
         }
         else
         {
           request.jsessionid = credential;
 
-          feedback = http.postJSON<SwitchResponse>(Messages.heSetValue, request, 1);
+          feedback = http.postJSON<SwitchResponse>(Messages.v1SwitchPath, request, 1);
         }
 
         if (feedback != null && isAffirmative(feedback.jsessionidIsValid))
@@ -808,7 +808,7 @@ namespace SOLNOTEC.Devices
 
         // Switch refusals are reported to the owner every time, separately from the once-per-spell
         // login rejection report.
-        Owner.LinkError(string.Format(Messages.hmRejected, Name, number, feedback?.validateResult ?? string.Format(Messages.gaReceiver, http.Response?.StatusCode)));
+        Owner.LinkError(string.Format(Messages.switchRefused, Name, number, feedback?.validateResult ?? string.Format(Messages.outletKey, http.Response?.StatusCode)));
         return false;
       }
     }
@@ -821,7 +821,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true if the unit was read.</returns>
     private bool readCdu(out List<string> names, out List<bool> states)
     {
-      onConsole?.Invoke(Messages.hoStatus + Address);
+      onConsole?.Invoke(Messages.traceReadCdu + Address);
 
       names = new List<string>();
       states = new List<bool>();
@@ -855,7 +855,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true if switched.</returns>
     private bool switchCdu(int number, bool on)
     {
-      onConsole?.Invoke(string.Format(Messages.hfSwitch, Address, number, on));
+      onConsole?.Invoke(string.Format(Messages.traceSwitchCdu, Address, number, on));
 
       string name;
       string summary;
@@ -875,36 +875,36 @@ namespace SOLNOTEC.Devices
     /// <returns>true if read or switched.</returns>
     private bool queryCdu(int group, int switched, out string name, out string states)
     {
-      onConsole?.Invoke(string.Format(Messages.hgGroup, Address, group, switched));
+      onConsole?.Invoke(string.Format(Messages.traceQueryCdu, Address, group, switched));
 
       name = string.Empty;
       states = string.Empty;
 
-      using (SOLNOTECHttp http = openHttp(string.Empty, Messages.hqConfigurePage))
+      using (SOLNOTECHttp http = openHttp(string.Empty, Messages.statusAction))
       {
         // The credentials are URL-escaped into the query string, so reserved characters in them
         // cannot break the request.
-        string body = string.Format(Messages.hrParameters, (group > 0 ? string.Format(Messages.hpGroup, group) : string.Empty), switched) + Messages.htUsername + Uri.EscapeDataString(Username) + Messages.huPassword + Uri.EscapeDataString(Password);
+        string body = string.Format(Messages.statusQuery, (group > 0 ? string.Format(Messages.statusGroup, group) : string.Empty), switched) + Messages.statusUser + Uri.EscapeDataString(Username) + Messages.statusPassword + Uri.EscapeDataString(Password);
         string page = http.getString(body, 1);
         System.Net.HttpStatusCode status = http.Response?.StatusCode ?? System.Net.HttpStatusCode.BadGateway;
 
         if (page == null || status == System.Net.HttpStatusCode.BadGateway || status == System.Net.HttpStatusCode.RequestTimeout)
         {
-          lastFailure = Messages.fxNoHttp;
+          lastFailure = Messages.noHttpAnswer;
           return false;
         }
 
-        System.Text.RegularExpressions.Match summary = System.Text.RegularExpressions.Regex.Match(page, Messages.hsSummary, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+        System.Text.RegularExpressions.Match summary = System.Text.RegularExpressions.Regex.Match(page, Messages.summaryPattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
 
         if (!summary.Success)
         {
           // An OK page that matches the page pattern but has no summary is taken as a refused
           // login; anything else counts as unreachable.
-          lastFailure = (status == System.Net.HttpStatusCode.OK && System.Text.RegularExpressions.Regex.IsMatch(page, Messages.huPage, System.Text.RegularExpressions.RegexOptions.IgnoreCase) ? Messages.fjRejected : Messages.fxNoHttp);
+          lastFailure = (status == System.Net.HttpStatusCode.OK && System.Text.RegularExpressions.Regex.IsMatch(page, Messages.statusPagePattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase) ? Messages.loginRefused : Messages.noHttpAnswer);
           return false;
         }
 
-        System.Text.RegularExpressions.Match label = System.Text.RegularExpressions.Regex.Match(page, Messages.hrIdentity, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+        System.Text.RegularExpressions.Match label = System.Text.RegularExpressions.Regex.Match(page, Messages.identityPattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
 
         name = (label.Success ? label.Groups[1].Value : string.Empty);
         states = summary.Groups[1].Value;
@@ -920,7 +920,7 @@ namespace SOLNOTEC.Devices
     private static bool isAffirmative(string value)
     {
       // Null and surrounding whitespace are tolerated, and the comparison ignores case.
-      return string.Equals(value?.Trim(), Messages.gaAffirmative, StringComparison.OrdinalIgnoreCase);
+      return string.Equals(value?.Trim(), Messages.affirmative, StringComparison.OrdinalIgnoreCase);
     }
 
     /// <summary>
@@ -930,7 +930,7 @@ namespace SOLNOTEC.Devices
     /// <returns>true for on.</returns>
     private static bool isOn(string value)
     {
-      return (string.Equals(value?.Trim(), Messages.hkOn, StringComparison.OrdinalIgnoreCase));
+      return (string.Equals(value?.Trim(), Messages.onState, StringComparison.OrdinalIgnoreCase));
     }
   }
 }

@@ -117,7 +117,7 @@ namespace SOLNOTEC.License
     /// </summary>
     public void Dispose()
     {
-      onConsole?.Invoke(Messages.fjStop);
+      onConsole?.Invoke(Messages.traceSwitchDispose);
 
       libraryFlag?.Dispose();
       sharedFlag?.Dispose();
@@ -136,7 +136,7 @@ namespace SOLNOTEC.License
       if (driverVersion == string.Empty)
         setDriverVersion("VER-UNKNOWN");
 
-      onConsole?.Invoke(Messages.fkStart + module);
+      onConsole?.Invoke(Messages.traceSwitchStart + module);
 
       if (alwaysOn)
         global::Crestron.SimplSharp.CrestronConsole.PrintLine(moduleName + " " + driverVersion + " live diagnostic trace enabled - executes even with Debug Logger off.");
@@ -168,7 +168,7 @@ namespace SOLNOTEC.License
     /// </summary>
     private void reconcile()
     {
-      onConsole?.Invoke(Messages.fmStopIfOff);
+      onConsole?.Invoke(Messages.traceReconcile);
 
       // The start setting wins; otherwise either flag file turns logging on, and a flag not yet
       // created counts as clear.

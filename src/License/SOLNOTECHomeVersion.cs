@@ -40,7 +40,7 @@ namespace SOLNOTEC.License
     /// <returns>The running version, empty when unknown.</returns>
     public static string version()
     {
-      onConsole?.Invoke(Messages.flVersion);
+      onConsole?.Invoke(Messages.traceVersion);
 
       lock (sync)
       {
@@ -61,7 +61,7 @@ namespace SOLNOTEC.License
     /// <returns>true if the condition is met; otherwise, false.</returns>
     public static bool atLeast(int major, int minor, bool unknown = false)
     {
-      onConsole?.Invoke(string.Format(Messages.fmVersionAtLeast, major, minor));
+      onConsole?.Invoke(string.Format(Messages.traceAtLeast, major, minor));
 
       lock (sync)
       {
@@ -90,7 +90,7 @@ namespace SOLNOTEC.License
 
       attempts += 1;
 
-      onConsole?.Invoke(string.Format(Messages.fnAttempt, attempts));
+      onConsole?.Invoke(string.Format(Messages.traceReadAttempt, attempts));
 
       try
       {
@@ -99,7 +99,7 @@ namespace SOLNOTEC.License
         bool success = global::Crestron.SimplSharp.CrestronConsole.SendControlSystemCommand(SOLNOTECValues.VERSION_COMMAND, ref resp);
         Match match = (findVersion(resp));
 
-        onConsole?.Invoke(string.Format(Messages.foParse, success, match.Success));
+        onConsole?.Invoke(string.Format(Messages.traceReadAnswer, success, match.Success));
 
         // A response that does not parse leaves the cache empty, so a later call retries while
         // attempts remain.
@@ -113,7 +113,7 @@ namespace SOLNOTEC.License
       }
       catch (Exception ex)
       {
-        onException?.Invoke(Messages.fpParse, ex);
+        onException?.Invoke(Messages.readVersionFailed, ex);
       }
     }
 
@@ -124,7 +124,7 @@ namespace SOLNOTEC.License
     /// <returns>The match.</returns>
     private static Match findVersion(string resp)
     {
-      onConsole?.Invoke(Messages.fqTail);
+      onConsole?.Invoke(Messages.traceFindVersion);
 
       Match match = Match.Empty;
 

@@ -9,110 +9,110 @@ namespace SOLNOTEC.Support
     // ---- Dataprobe unit: log lines and reports
 
     /// <summary>Manufacturer name.</summary>
-    public const string eoManufacturer = "Dataprobe";
+    public const string manufacturer = "Dataprobe";
     /// <summary>Unit description: name, model, address, outlet count, stale marker.</summary>
-    public const string evUnit = "{0} ({1}) at {2}, {3} outlets{4}";
+    public const string unitDescription = "{0} ({1}) at {2}, {3} outlets{4}";
     /// <summary>Stale marker of the unit description.</summary>
-    public const string ifStale = " (unavailable)";
+    public const string staleMarker = " (unavailable)";
     /// <summary>Identity refreshed: address and MAC follow.</summary>
-    public const string ecStart = "DataprobeUnit.updateIdentity ";
+    public const string traceUpdateIdentity = "DataprobeUnit.updateIdentity ";
     /// <summary>Login details set: address and user follow.</summary>
-    public const string efLogin = "DataprobeUnit.setLogin ";
+    public const string traceSetLogin = "DataprobeUnit.setLogin ";
     /// <summary>Refresh asked: address follows.</summary>
-    public const string eeRefresh = "DataprobeUnit.Refresh ";
+    public const string traceRefresh = "DataprobeUnit.Refresh ";
     /// <summary>Polled: address follows.</summary>
-    public const string eePolling = "DataprobeUnit.pollingUpdate ";
+    public const string tracePollingUpdate = "DataprobeUnit.pollingUpdate ";
     /// <summary>Read: address, force.</summary>
-    public const string fcRefresh = "DataprobeUnit.readUnit {0} force:{1}";
+    public const string traceReadUnit = "DataprobeUnit.readUnit {0} force:{1}";
     /// <summary>Phase of a failed read.</summary>
-    public const string eeException = "DataprobeUnit.readUnit";
+    public const string readUnitFailed = "DataprobeUnit.readUnit";
     /// <summary>Identify: address follows.</summary>
-    public const string fhIdentity = "DataprobeUnit.identify ";
+    public const string traceIdentify = "DataprobeUnit.identify ";
     /// <summary>Rejection check: address and reason follow.</summary>
-    public const string fqContact = "DataprobeUnit.reportRejection ";
+    public const string traceReportRejection = "DataprobeUnit.reportRejection ";
     /// <summary>Gone stale: address and reason follow.</summary>
-    public const string frStale = "DataprobeUnit.markStale ";
+    public const string traceMarkStale = "DataprobeUnit.markStale ";
     /// <summary>Switch: address, outlet number, on.</summary>
-    public const string fsSwitch = "DataprobeUnit.switchOutlet {0} outlet:{1} on:{2}";
+    public const string traceSwitchOutlet = "DataprobeUnit.switchOutlet {0} outlet:{1} on:{2}";
     /// <summary>Phase of a failed switch.</summary>
-    public const string ftException = "DataprobeUnit.switchOutlet";
+    public const string switchOutletFailed = "DataprobeUnit.switchOutlet";
     /// <summary>Login: address, API generation.</summary>
-    public const string fuLogin = "DataprobeUnit.login {0} api:{1}";
+    public const string traceLogin = "DataprobeUnit.login {0} api:{1}";
     /// <summary>PDU read: address follows.</summary>
-    public const string fyStatus = "DataprobeUnit.readPdu ";
+    public const string traceReadPdu = "DataprobeUnit.readPdu ";
     /// <summary>PDU switch: address, outlet number, on.</summary>
-    public const string hiSwitch = "DataprobeUnit.switchPdu {0} outlet:{1} on:{2}";
+    public const string traceSwitchPdu = "DataprobeUnit.switchPdu {0} outlet:{1} on:{2}";
     /// <summary>CDU read: address follows.</summary>
-    public const string hoStatus = "DataprobeUnit.readCdu ";
+    public const string traceReadCdu = "DataprobeUnit.readCdu ";
     /// <summary>CDU switch: address, outlet number, on.</summary>
-    public const string hfSwitch = "DataprobeUnit.switchCdu {0} outlet:{1} on:{2}";
+    public const string traceSwitchCdu = "DataprobeUnit.switchCdu {0} outlet:{1} on:{2}";
     /// <summary>CDU request: address, group, switch code.</summary>
-    public const string hgGroup = "DataprobeUnit.queryCdu {0} group:{1} switch:{2}";
+    public const string traceQueryCdu = "DataprobeUnit.queryCdu {0} group:{1} switch:{2}";
     /// <summary>Refused switch: unit name, outlet number, reason.</summary>
-    public const string hmRejected = "{0} refused to switch outlet {1}: {2}";
+    public const string switchRefused = "{0} refused to switch outlet {1}: {2}";
     /// <summary>Failure reason: the login was refused.</summary>
-    public const string fjRejected = "login refused";
+    public const string loginRefused = "login refused";
     /// <summary>Failure reason: nothing answered over HTTP.</summary>
-    public const string fxNoHttp = "no HTTP answer";
+    public const string noHttpAnswer = "no HTTP answer";
     /// <summary>Default name of the three-channel input.</summary>
-    public const string fmInput = "Input";
+    public const string defaultInputName = "Input";
     /// <summary>Default name of a three-channel group: its number.</summary>
-    public const string fnGroup = "Group {0}";
+    public const string defaultGroupName = "Group {0}";
     /// <summary>Default name of a PDU outlet: its number.</summary>
-    public const string foOutlet = "Outlet {0}";
+    public const string defaultOutletName = "Outlet {0}";
     /// <summary>Default name of a whole-unit output.</summary>
-    public const string fpUnit = "Unit";
+    public const string defaultUnitName = "Unit";
 
     // ---- Dataprobe unit: protocol
 
     /// <summary>Base path of the JSON services.</summary>
-    public const string fiPost = "services/";
+    public const string servicesPath = "services/";
     /// <summary>Action name of a JSON session.</summary>
-    public const string fiLogin = "login";
+    public const string loginAction = "login";
     /// <summary>v2 login.</summary>
-    public const string fv = "v2/login";
+    public const string v2LoginPath = "v2/login";
     /// <summary>v1 login.</summary>
-    public const string fw = "v1/login";
+    public const string v1LoginPath = "v1/login";
     /// <summary>v2 system information.</summary>
-    public const string fzSystemInfo = "v2/system";
+    public const string v2SystemPath = "v2/system";
     /// <summary>v2 network settings.</summary>
-    public const string gaNetworkSettings = "v2/network";
+    public const string v2NetworkPath = "v2/network";
     /// <summary>v2 outlet configuration.</summary>
-    public const string ggOutlet = "v2/outlets";
+    public const string v2OutletsPath = "v2/outlets";
     /// <summary>v1 status.</summary>
-    public const string fdStatus = "v1/status";
+    public const string v1StatusPath = "v1/status";
     /// <summary>v2 switch.</summary>
-    public const string hfSetValue = "v2/switch";
+    public const string v2SwitchPath = "v2/switch";
     /// <summary>v1 switch.</summary>
-    public const string heSetValue = "v1/switch";
+    public const string v1SwitchPath = "v1/switch";
     /// <summary>The v1 value request.</summary>
-    public const string fgGetValue = "outputState";
+    public const string outputStateValue = "outputState";
     /// <summary>The outlet key: its number.</summary>
-    public const string gaReceiver = "outlet{0}";
+    public const string outletKey = "outlet{0}";
     /// <summary>The affirmative flag value.</summary>
-    public const string gaAffirmative = "true";
+    public const string affirmative = "true";
     /// <summary>The switch action.</summary>
-    public const string hjAction = "setState";
+    public const string setStateAction = "setState";
     /// <summary>The on state.</summary>
-    public const string hkOn = "on";
+    public const string onState = "on";
     /// <summary>The off state.</summary>
-    public const string hlOff = "off";
+    public const string offState = "off";
     /// <summary>Action name of a status page session.</summary>
-    public const string hqConfigurePage = "status";
+    public const string statusAction = "status";
     /// <summary>Status page request: group part, switch code (0 off, 1 on, 2 read).</summary>
-    public const string hrParameters = "status.cgi?{0}switch={1}";
+    public const string statusQuery = "status.cgi?{0}switch={1}";
     /// <summary>Group part of the status page request: the group.</summary>
-    public const string hpGroup = "group={0}&";
+    public const string statusGroup = "group={0}&";
     /// <summary>User part of the status page request.</summary>
-    public const string htUsername = "&user=";
+    public const string statusUser = "&user=";
     /// <summary>Password part of the status page request.</summary>
-    public const string huPassword = "&pass=";
+    public const string statusPassword = "&pass=";
     /// <summary>Status page: group 1 the comma-separated states.</summary>
-    public const string hsSummary = "<span id=\"summary\">([^<]*)</span>";
+    public const string summaryPattern = "<span id=\"summary\">([^<]*)</span>";
     /// <summary>Status page: group 1 the unit's name.</summary>
-    public const string hrIdentity = "<span id=\"identity\">([^<]*)</span>";
+    public const string identityPattern = "<span id=\"identity\">([^<]*)</span>";
     /// <summary>The status page itself, shown also to a refused login.</summary>
-    public const string huPage = "<title>ePowerCDU status</title>";
+    public const string statusPagePattern = "<title>ePowerCDU status</title>";
 
     // ---- Licence files
 
@@ -160,25 +160,25 @@ namespace SOLNOTEC.Support
     // ---- Log switch
 
     /// <summary>Switch disposed.</summary>
-    public const string fjStop = "SOLNOTECDebugSwitch.Dispose";
+    public const string traceSwitchDispose = "SOLNOTECDebugSwitch.Dispose";
     /// <summary>Switch started: module follows.</summary>
-    public const string fkStart = "SOLNOTECDebugSwitch.Start ";
+    public const string traceSwitchStart = "SOLNOTECDebugSwitch.Start ";
     /// <summary>Switch reconciled with its flags.</summary>
-    public const string fmStopIfOff = "SOLNOTECDebugSwitch.reconcile";
+    public const string traceReconcile = "SOLNOTECDebugSwitch.reconcile";
 
     // ---- Control system version
 
     /// <summary>Version asked.</summary>
-    public const string flVersion = "SOLNOTECHomeVersion.version";
+    public const string traceVersion = "SOLNOTECHomeVersion.version";
     /// <summary>Version compared: major, minor.</summary>
-    public const string fmVersionAtLeast = "SOLNOTECHomeVersion.atLeast {0}.{1}";
+    public const string traceAtLeast = "SOLNOTECHomeVersion.atLeast {0}.{1}";
     /// <summary>Version query: attempt number.</summary>
-    public const string fnAttempt = "SOLNOTECHomeVersion.read attempt {0}";
+    public const string traceReadAttempt = "SOLNOTECHomeVersion.read attempt {0}";
     /// <summary>Version answer: sent, matched.</summary>
-    public const string foParse = "SOLNOTECHomeVersion.read sent:{0} matched:{1}";
+    public const string traceReadAnswer = "SOLNOTECHomeVersion.read sent:{0} matched:{1}";
     /// <summary>Phase of a failed version read.</summary>
-    public const string fpParse = "SOLNOTECHomeVersion.read";
+    public const string readVersionFailed = "SOLNOTECHomeVersion.read";
     /// <summary>Version line search.</summary>
-    public const string fqTail = "SOLNOTECHomeVersion.findVersion";
+    public const string traceFindVersion = "SOLNOTECHomeVersion.findVersion";
   }
 }
