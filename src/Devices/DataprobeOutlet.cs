@@ -7,14 +7,14 @@ namespace SOLNOTEC.Devices
     /// </summary>
     public class DataprobeOutlet : SOLNOTECRelayDevice
     {
-        DataprobeUnit _onUnit;
+        DataprobeUnit _unit;
 
         /// <summary>Gets the unit reference value</summary>
-        public DataprobeUnit Unit => _onUnit;
+        public DataprobeUnit Unit => _unit;
 
         internal DataprobeOutlet(DataprobeUnit unit, int number, string name, bool isOn) : base()
         {
-            _onUnit = unit;
+            _unit = unit;
             // The ID carries only the outlet number, so it is unique within one unit but not
             // across units.
             ID = $"DataprobeOutlet.{number}";

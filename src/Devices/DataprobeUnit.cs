@@ -481,7 +481,7 @@ namespace SOLNOTEC.Devices
       }
 
       // The CDU failure reason is kept so it can be restored if the PDU probe fails too.
-      string hypothesis = lastFailure;
+      string cduFailure = lastFailure;
 
       setKind(DataprobeKind.iBootPDU);
 
@@ -496,7 +496,7 @@ namespace SOLNOTEC.Devices
       if (lastFailure != Messages.loginRefused)
       {
         setKind(DataprobeKind.Unknown);
-        lastFailure = hypothesis;
+        lastFailure = cduFailure;
       }
 
       return (lastFailure == Messages.loginRefused);

@@ -19,14 +19,14 @@ namespace SOLNOTEC.Devices
         /// <summary>Gets the discoveryRequest value</summary>
         public static readonly byte[] discoveryRequest = new byte[] { 0x1B, 0x48, 0x45, 0x4C, 0x4C, 0x4F, 0x1B };  // <ESC>HELLO<ESC>
 
-        List<DataprobeUnit> _onUnit = new List<DataprobeUnit>();
+        List<DataprobeUnit> _units = new List<DataprobeUnit>();
         bool _useDiscovery = true;
         int _discoverySeconds = 3;
-        readonly object _onLock = new object();
-        readonly HashSet<string> _onError = new HashSet<string>();
+        readonly object _unitsLock = new object();
+        readonly HashSet<string> _reportedUnsupported = new HashSet<string>();
 
         /// <summary>Gets the Units value</summary>
-        public List<DataprobeUnit> Units { get => _onUnit; private set => _onUnit = value; }
+        public List<DataprobeUnit> Units { get => _units; private set => _units = value; }
         /// <summary>Gets or sets the useDiscovery value</summary>
         public bool useDiscovery { get => _useDiscovery; set => _useDiscovery = value; }
         /// <summary>Gets or sets the discoverySeconds value</summary>
@@ -85,7 +85,7 @@ namespace SOLNOTEC.Devices
             onConsole?.Invoke($"{nameof(SOLNOTECDataprobe)}.{nameof(Link)} {address} {found}");
 
             DataprobeUnit unit = null;
-            lock (_onLock) unit = Units.FirstOrDefault(u => u.Address == address);
+            lock (_unitsLock) unit = Units.FirstOrDefault(u => u.Address == address);
 
             if (unit != null)
             {
@@ -110,25 +110,25 @@ namespace SOLNOTEC.Devices
             // Set after construction so the unit can report its own removal back through
             // unitRemove.
             unit.onForcedRemove = unitRemove;
-            // Units is only changed under _onLock; readers that search it take the same lock.
-            lock (_onLock) Units.Add(unit);
+            // Units is only changed under _unitsLock; readers that search it take the same lock.
+            lock (_unitsLock) Units.Add(unit);
             onAdd?.Invoke(unit);
         }
         internal void unitRemove(DataprobeUnit p)
         {
             onConsole?.Invoke($"{nameof(SOLNOTECDataprobe)}.{nameof(unitRemove)} {p.Address}");
-            lock (_onLock) Units.Remove(p);
+            lock (_unitsLock) Units.Remove(p);
             onError?.Invoke($"{p.Name} at {p.Address} was removed because it is unreachable");
         }
         internal void LinkError(DataprobeUnit unit) => LinkError(unit.Model, unit.Address);
         void LinkError(string model, string address)
         {
             onConsole?.Invoke($"{nameof(SOLNOTECDataprobe)}.{nameof(LinkError)} {model} {address}");
-            lock (_onError)
+            lock (_reportedUnsupported)
             {
                 // Each address is reported as unsupported once for the life of this object; later
                 // calls for the same address are logged only.
-                if (!_onError.Add(address)) return;
+                if (!_reportedUnsupported.Add(address)) return;
             }
             onError?.Invoke($"{model} at {address} is not supported");
         }
@@ -216,9 +216,9 @@ namespace SOLNOTEC.Devices
             List<IPEndPoint> remotes = new List<IPEndPoint>();
             foreach (string address in addresses ?? Array.Empty<string>())
             {
-                if (IPAddress.TryParse(address ?? string.Empty, out IPAddress iPAddress))
+                if (IPAddress.TryParse(address ?? string.Empty, out IPAddress ipAddress))
                 {
-                    remotes.Add(new IPEndPoint(iPAddress, discoveryPort));
+                    remotes.Add(new IPEndPoint(ipAddress, discoveryPort));
                 }
             }
             return remotes;
@@ -243,18 +243,18 @@ namespace SOLNOTEC.Devices
                     foreach (var ip in adapter.GetIPProperties().UnicastAddresses)
                     {
                         IPEndPoint end;
-                        if        ((ip.Address.AddressFamily == AddressFamily.InterNetwork) && (ip.IPv4Mask != null)) {
+                        if ((ip.Address.AddressFamily == AddressFamily.InterNetwork) && (ip.IPv4Mask != null)) {
 
-                            byte[] Addr = ip.Address.GetAddressBytes();
-                            byte[] Mask = ip.IPv4Mask.GetAddressBytes();
-                            byte[] BCst = new byte[4];
+                            byte[] address = ip.Address.GetAddressBytes();
+                            byte[] mask = ip.IPv4Mask.GetAddressBytes();
+                            byte[] broadcast = new byte[4];
 
                             for (var i = 0; i < 4; i++)
                             {
-                                BCst[i] = (byte)(Addr[i] | ~Mask[i]);
+                                broadcast[i] = (byte)(address[i] | ~mask[i]);
                             }
 
-                            end = new IPEndPoint(new IPAddress(BCst), discoveryPort);
+                            end = new IPEndPoint(new IPAddress(broadcast), discoveryPort);
 
                             // Adapters on the same subnet give the same broadcast address, which
                             // is sent only once.
