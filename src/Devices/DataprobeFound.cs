@@ -66,9 +66,9 @@ namespace SOLNOTEC.Devices
             // 0x1C..0x21, then version from shortLength.
             DataprobeFound found = new DataprobeFound();
 
-            found.KindCode = (int)data[0x00];
+            found.KindCode = data[0x00];
             // Unknown kind codes fall back to 0, while KindCode keeps the raw byte for logging.
-            found.Kind = (DataprobeKind)((Enum.IsDefined(typeof(DataprobeKind), found.KindCode)) ? found.KindCode : 0x00);
+            found.Kind = (DataprobeKind)(Enum.IsDefined(typeof(DataprobeKind), found.KindCode) ? found.KindCode : 0x00);
 
             found.Name = getString(data, 0x01, 0x15);
 

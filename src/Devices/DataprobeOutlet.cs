@@ -1,6 +1,7 @@
 namespace SOLNOTEC.Devices
 {
     using SOLNOTEC.BaseClass;
+    using SOLNOTEC.Support;
 
     /// <summary>
     /// Dataprobe Outlet
@@ -21,7 +22,7 @@ namespace SOLNOTEC.Devices
             Number = number;
             Name = name;
             Address = Unit.Address;
-            Manufacturer = "Dataprobe";
+            Manufacturer = Messages.manufacturer;
             Model = unit.Model;
             hasTransition = false;
             hasPolling = true;

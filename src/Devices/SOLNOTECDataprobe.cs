@@ -58,7 +58,7 @@ namespace SOLNOTEC.Devices
 
                 // Blank, duplicate and non-IP entries are dropped here, so later lookups can
                 // compare address strings directly; a null list behaves like an empty one.
-                List<string> unicasts = (addresses ?? Array.Empty<string>()).Select(p => p).Distinct().Where(p => IPAddress.TryParse(p, out _)).ToList();
+                List<string> unicasts = (addresses ?? Array.Empty<string>()).Distinct().Where(p => IPAddress.TryParse(p, out _)).ToList();
                 // With discovery off, every valid address is linked blind below with no model
                 // information.
                 List<DataprobeFound> discovereds = useDiscovery ? Discover(unicasts) : new List<DataprobeFound>();

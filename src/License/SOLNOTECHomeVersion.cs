@@ -97,7 +97,7 @@ namespace SOLNOTEC.License
         string resp = string.Empty;
 
         bool success = global::Crestron.SimplSharp.CrestronConsole.SendControlSystemCommand(SOLNOTECValues.VERSION_COMMAND, ref resp);
-        Match match = (findVersion(resp));
+        Match match = findVersion(resp);
 
         onConsole?.Invoke(string.Format(Messages.traceReadAnswer, success, match.Success));
 

@@ -144,10 +144,7 @@ namespace SOLNOTEC.SDK
             onConsole?.Invoke("SOLNOTECTypeDefinition:" + Name + ": AddAvailableValues: availableValues");
             foreach (var n in availableValues)
             {
-                var v = SOLNOTECEntityConvert.camelCase(n);
-                var l = new DriverEntityLocalizedString(n);
-                var item = new DriverEntityAvailableValue(v, l);
-                _availableValues.Add(item);
+                _availableValues.Add(new DriverEntityAvailableValue(SOLNOTECEntityConvert.camelCase(n), new DriverEntityLocalizedString(n)));
             }
         }
 
